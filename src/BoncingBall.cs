@@ -184,6 +184,7 @@ public class BoncingBall : MonoBehaviour
     {
         // Each bounce leaves the old strand in place and begins a new one at the contact point.
         MakeNewString();
+        spiderWeb.UpdateContactPoints(collision.contacts[0].point, SpiderString);
 
         float speed = LastVelocity.magnitude;
 
