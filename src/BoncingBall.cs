@@ -133,7 +133,7 @@ public class BoncingBall : MonoBehaviour
         // every frame from then on.
         if(decelerationTimer > decelerationTime)
         {
-            rb.velocity -= rb.velocity.normalized * decelerationSpeed * Time.deltaTime;  // Decelerate the ball's velocity
+            rb.velocity = rb.velocity.normalized * Mathf.Max(rb.velocity.magnitude - decelerationSpeed * Time.deltaTime, 0);  // Decelerate the ball's velocity
         }
         if (playerControl)
         {
