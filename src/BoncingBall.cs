@@ -102,7 +102,7 @@ public class BoncingBall : MonoBehaviour
             return;
         // JumpDirection is not normalized, so the impulse scales with the vector's length times
         // the capped distance.
-        JumpDirection = (Vector2)(target.transform.position - transform.position);
+        JumpDirection = target.transform.position - transform.position;
         JumpDistance = JumpDirection.magnitude;
 
 
@@ -140,7 +140,7 @@ public class BoncingBall : MonoBehaviour
             Vector3 mousePos = Camera.main.ScreenToWorldPoint(Mouse.current.position.ReadValue());
             // Points away from the mouse, so the player pulls back the way you would with a
             // slingshot.
-            JumpDirection = (Vector2)(transform.position - mousePos);
+            JumpDirection = transform.position - mousePos;
             JumpDistance = JumpDirection.magnitude;
             dicrtionLine.SetPosition(0, transform.position);
             dicrtionLine.SetPosition(1, transform.position + (Vector3)JumpDirection.normalized * JumpDistance);
@@ -177,7 +177,7 @@ public class BoncingBall : MonoBehaviour
     }
     public void WaitForAnimationEnd()
     {
-        LevelManager.Instance.SpawnUnit2(1f, (Vector2)transform.position);
+        LevelManager.Instance.SpawnUnit2(1f, transform.position);
         gameObject.SetActive(false);
     }
     private void OnCollisionEnter2D(Collision2D collision)

@@ -99,7 +99,7 @@ public class Movement : MonoBehaviour
     }
     public void WaitForAnimationEnd()
     {
-        LevelManager.Instance.SpawnUnit1(1f, (Vector2)transform.position);
+        LevelManager.Instance.SpawnUnit1(1f, transform.position);
         gameObject.SetActive(false);
     }
     private void Update()
