@@ -23,10 +23,10 @@ public class SpiderWeb : MonoBehaviour
     {
 
     }
-    public void UpdateContactPoints( Vector2 newPoint,GameObject LinePrefab)
+    public void UpdateContactPoints( Vector2 newPoint,GameObject newString)
     {
         ContactPoints.Add(newPoint);
-        lineRenderers.Add(LinePrefab);
+        lineRenderers.Add(newString);
         if (ContactPoints.Count > 1)
         {
             // A segment only exists once there are two points, joining the previous point to the
