@@ -18,7 +18,7 @@ public class BoncingBall : MonoBehaviour
     public float AIMoveDuration = 2f;
     private Rigidbody2D rb;
     private bool isMoving;
-    private Vector2[] PathPoints = new Vector2[4] { new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0), new Vector2(0, 0) };
+    private Vector2[] PathPoints = new Vector2[4] { Vector2.zero, Vector2.zero, Vector2.zero, Vector2.zero };
     public GameObject spiderStringPrefab;
     public LineRenderer dicrtionLine;
     private GameObject SpiderString;

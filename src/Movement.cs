@@ -51,7 +51,7 @@ public class Movement : MonoBehaviour
     }
     private void FixedUpdate()
     {
-        var Dir = new Vector3(0,0,0);
+        var Dir = Vector3.zero;
         if (!PlayerControl)
         {
 
@@ -62,7 +62,7 @@ public class Movement : MonoBehaviour
             {
                 float randomDegree = UnityEngine.Random.Range(0, 360);
                 // Converts degrees to radians, e.g. 90 becomes PI/2, giving the direction (0, 1).
-                float radian = 2 * Mathf.PI / 360 * randomDegree;
+                float radian = Mathf.Deg2Rad * randomDegree;
                 Dir = new Vector3(Mathf.Cos(radian), Mathf.Sin(radian), 0);
             }
         }

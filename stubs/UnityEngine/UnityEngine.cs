@@ -240,6 +240,7 @@ public struct Vector3
 {
     public float x, y, z;
     public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
+    public static Vector3 zero => new(0, 0, 0);
     public Vector3 normalized => MathF.Sqrt(x * x + y * y + z * z) is var m && m > 0 ? this * (1 / m) : this;
     public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -251,6 +252,7 @@ public struct Vector3
 public static class Mathf
 {
     public const float PI = MathF.PI;
+    public const float Deg2Rad = PI * 2 / 360;
     public static float Sin(float f) => MathF.Sin(f);
     public static float Cos(float f) => MathF.Cos(f);
     public static float Max(float a, float b) => Math.Max(a, b);
